@@ -124,6 +124,7 @@ public class BuildingManager : MonoBehaviour {
 			hitTimer = Time.time;
 			health--; //reduce the health of the building by 1
 			renderer.material = hitMaterial;
+			parentDistrict.KaijuPower();
 			// A hit on the model itself uses that object; a hit on a child collider uses its
 			// parent as the kaiju position.
 			if(collision.collider.name.Equals("KaijuModel"))

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -75,5 +76,30 @@ public class JobTests
 		Assert.Equal(0, east.buildingsInDistrict);
 		Assert.Equal(50 + 200 + 5, east.dangerScore);
 		Assert.Equal(74, east.population);
+	}
+
+	[Fact]
+	public void KaijuHitDamagesTheBuildingReleasesPeopleAndRaisesTheDanger()
+	{
+		WorldManager world = Start();
+		BuildingManager office = world.kaiju.target.GetComponent<BuildingManager>();
+		District west = world.districts[0];
+		Frames(2);
+		Assert.Equal(200, west.dangerScore);
+
+		Assert.True(Until(() => office.health < 2));
+		Assert.Equal(1, office.health);
+		Assert.Same(office.hitMaterial, office.renderer.material);
+		Vector3 kaiju = world.kaiju.transform.position;
+		Vector3 furthest = office.exits.Select(e => e.transform.position).OrderBy(e => Vector3.Distance(e, kaiju)).Last();
+		GameObject[] released = GameObject.FindGameObjectsWithTag("Person");
+		Assert.Equal(50 / 4, released.Length);
+		Assert.All(released, p => Assert.Equal(furthest, p.transform.position));
+		Assert.Equal(50 - 50 / 4, office.occupants.Count);
+
+		Frames(1);
+		Assert.Equal(200 + 50, west.dangerScore);
+		Assert.True(Until(() => office.renderer.material == office.normalMaterial, 1));
+		Assert.True(Time.time >= office.hitTimer + office.hitTime);
 	}
 }
