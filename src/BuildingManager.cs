@@ -184,7 +184,7 @@ public class BuildingManager : MonoBehaviour {
 			foreach(Person occupant in occupants){
 				transform.parent.gameObject.GetComponent<District>().population -= 1;
 				transform.parent.gameObject.GetComponent<District>().PersonDeathModifier ++;
-				Destroy (occupant);
+				Destroy (occupant.gameObject);
 			}
 			gameObject.SetActive(false);
 		}
