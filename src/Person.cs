@@ -80,8 +80,7 @@ public class Person : MonoBehaviour {
 			case PersonState.avoidingKaiju:
 				// Running 15 units directly away from the kaiju, kept at the person's own height.
 				Vector3 away = transform.position - new Vector3(kaiju.transform.position.x, transform.position.y, kaiju.transform.position.z);
-				Vector3 awayPlus = away.normalized;
-				Move (transform.position + awayPlus * 15);
+				Move (transform.position + away.normalized * 15);
 				break;
 
 			case PersonState.findingBuilding:
